@@ -39,7 +39,7 @@ namespace Windows.Management.Deployment
     public class DeploymentOperation
     {
         public AsyncStatus Status = AsyncStatus.Completed;
-        public DeploymentResult Result = new DeploymentResult();
+        internal DeploymentResult Result = new DeploymentResult();
 
         // The removal has finished before the operation is handed out, so the handler is called at once.
         public Action<DeploymentOperation, AsyncStatus> Completed
