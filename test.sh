@@ -20,7 +20,7 @@ setup() {
 
 # Runs RemoveApp in the app folder with the given arguments.
 run() {
-    out=$(cd "$tmp/app" && mono "$exe" "$@"); code=$?
+    out=$(cd "$tmp/app" && mono "$exe" "$@" 2>"$tmp/err"); code=$?
 }
 
 check() {
@@ -33,7 +33,7 @@ check "removes the manifest's package and the metadata folder" '[ "$out" = Compl
 
 setup Contoso.Paint
 run AppxManifest.xml
-check "fails when the package is not installed" '[ $code = 255 ] && [ -d "$WINDOWSAPPS/$notes" ] && [ -d "$WINDOWSAPPS/$mail" ] && [ -f "$meta/sub/file" ]'
+check "fails when the package is not installed" '[ $code = 255 ] && grep -q "is package installed?" "$tmp/err" && [ -d "$WINDOWSAPPS/$notes" ] && [ -d "$WINDOWSAPPS/$mail" ] && [ -f "$meta/sub/file" ]'
 
 setup Contoso.Notes
 run

@@ -89,7 +89,8 @@ class RemoveApp
                 ForceDeleteDirectory(".\\microsoft.system.package.metadata");
 
                 System.Environment.Exit(0);
-            } catch {
+            } catch (Exception e) {
+                System.Console.Error.WriteLine(e.Message);
                 System.Environment.Exit(-1);
             }
     }
